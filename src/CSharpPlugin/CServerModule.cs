@@ -22,7 +22,7 @@ namespace CSharpPlugin
 
             page.SetViewModel(_viewmodel);
             AddServerView(panel);
-            GlobalVars.Client.AddServerView(panel);
+            DXP.GlobalVars.Client.AddServerView(panel);
         }
 
         protected override void InitializeCommands()
@@ -87,7 +87,7 @@ namespace CSharpPlugin
 
         private static void GetState_PCB(IServerDocumentView argcontext, ref string argparameters, ref bool enabled, ref bool @checked, ref bool visible, ref string caption, ref string imagefile)
         {
-            IDXPDocument document = IDXPWorkSpaceHelper.DM_FocusedDocument(GlobalVars.DXPWorkSpace);
+            IDXPDocument document = IDXPWorkSpaceHelper.DM_FocusedDocument(DXP.GlobalVars.DXPWorkSpace);
             string text = document != null ? document.DM_DocumentKind() : "";
             visible = true;
             enabled = text.Equals("PCB");
@@ -130,7 +130,7 @@ namespace CSharpPlugin
                         case 3:
                         case 15:
                         case 0:
-                            var panel = IClientHelper.GetGUIManager(GlobalVars.Client);
+                            var panel = IClientHelper.GetGUIManager(DXP.GlobalVars.Client);
                             if (panel != null && panel.GetPanelIsOpen(TeldeRen.ToolsPanelView.PanelName) &&
                                 _viewmodel.Visible)
                             {

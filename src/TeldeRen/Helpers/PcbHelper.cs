@@ -52,7 +52,7 @@ namespace TeldeRen.Helpers
             }
         }
 
-        public static IEnumerable<IPCB_Primitive> GetComponentPrimitives(IPCB_Component component, IPCB_LayerSet layerSet, TObjectSet set)
+        public static IEnumerable<IPCB_Primitive> GetComponentPrimitives(this IPCB_Component component, IPCB_LayerSet layerSet, TObjectSet set)
         {
             var iterator = component.GroupIterator_Create();
             try

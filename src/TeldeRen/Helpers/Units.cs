@@ -2,7 +2,7 @@ using System;
 
 namespace TeldeRen.Helpers
 {
-    public class Units
+    public static class Units
     {
         public enum Unit
         {
@@ -10,7 +10,7 @@ namespace TeldeRen.Helpers
             mm
         }
 
-        public static decimal ToBoardUnit(int value, Unit unit)
+        public static decimal ToBoardUnit(this int value, Unit unit)
         {
             return unit == Unit.mil ? Math.Round(value / (decimal) 10000, 3) : Math.Round(value * (decimal)0.0254 / 10000, 3);
         }

@@ -706,7 +706,7 @@ namespace TeldeRen.ViewModel
 			try
 			{
 				Log.Debug("Start generate PCBData");
-				IDXPDocument doc = IDXPWorkSpaceHelper.DM_FocusedDocument(GlobalVars.DXPWorkSpace);
+				IDXPDocument doc = IDXPWorkSpaceHelper.DM_FocusedDocument(DXP.GlobalVars.DXPWorkSpace);
 
 				if ((doc?.DM_DocumentKind() ?? "") != "PCB")
 				{

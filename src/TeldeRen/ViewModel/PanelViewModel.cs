@@ -1,10 +1,8 @@
 using log4net;
 using DXP;
-using DXP.Displays;
 using PCB;
 using Altium.Controls.Wpf;
 using System.Windows;
-using TeldeRen.View;
 using ClipperLib;
 
 namespace TeldeRen.ViewModel
