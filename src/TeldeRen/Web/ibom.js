@@ -8,8 +8,6 @@ var selectedEntry = null;
 var highlightedNet = null;
 var boardColors = {};
 var boardBox = null;
-var sortColumn = null;
-var sortAscending = true;
 
 function shownSides() {
   if (config.layer_view === 'F') {
@@ -45,19 +43,9 @@ function showTitle() {
 
 function buildBomHeader() {
   var tr = document.createElement('tr');
-  ['#'].concat(bomColumns()).forEach(function (name, i) {
+  ['#'].concat(bomColumns()).forEach(function (name) {
     var th = document.createElement('th');
     th.textContent = name;
-    if (i > 0) {
-      if (name === sortColumn) {
-        th.className = sortAscending ? 'sorted-asc' : 'sorted-desc';
-      }
-      th.onclick = function () {
-        sortAscending = sortColumn === name ? !sortAscending : true;
-        sortColumn = name;
-        buildBomTable();
-      };
-    }
     tr.appendChild(th);
   });
   var head = document.getElementById('bomhead');
@@ -68,11 +56,7 @@ function buildBomHeader() {
 function buildBomTable() {
   buildBomHeader();
   var columns = bomColumns();
-  var filter = document.getElementById('filter').value.trim();
   var rows = currentBom();
-  if (sortColumn) {
-    rows = sortBomRows(rows, sortColumn, sortAscending);
-  }
   var body = document.getElementById('bombody');
   body.innerHTML = '';
   var previous = selectedEntry;
@@ -80,9 +64,6 @@ function buildBomTable() {
   hoveredEntry = null;
   selectedEntry = null;
   rows.forEach(function (row) {
-    if (!bomRowMatches(row, columns, filter)) {
-      return;
-    }
     var tr = document.createElement('tr');
     var entry = { row: row, tr: tr, ids: bomFootprintIds(row) };
     [bomEntries.length + 1].concat(columns.map(function (name) {
@@ -286,7 +267,6 @@ function initPage() {
   showTitle();
   setupBoards();
   setupSplit();
-  document.getElementById('filter').addEventListener('input', buildBomTable);
   window.addEventListener('resize', resizeBoards);
   resizeBoards();
   buildBomTable();

@@ -1,4 +1,4 @@
-/* BOM table content: columns, cell values, sorting and filtering.
+/* BOM table content: columns and cell values.
    A BOM row is [qty, value, footprint, [[ref, footprintId], ...], [extra values...]]. */
 
 function bomFieldValue(row, name) {
@@ -33,29 +33,4 @@ function bomColumns() {
 
 function bomFootprintIds(row) {
   return row[3].map(function (r) { return r[1]; });
-}
-
-function sortBomRows(rows, column, ascending) {
-  var sign = ascending ? 1 : -1;
-  return rows.slice().sort(function (a, b) {
-    var x = bomFieldValue(a, column);
-    var y = bomFieldValue(b, column);
-    if (typeof x === 'number' && typeof y === 'number') {
-      return sign * (x - y);
-    }
-    return sign * naturalCompare(x == null ? '' : x, y == null ? '' : y);
-  });
-}
-
-// A row matches when any shown cell or any single reference contains the text.
-function bomRowMatches(row, columns, text) {
-  if (!text) {
-    return true;
-  }
-  text = text.toLowerCase();
-  var cells = columns.map(function (name) { return bomFieldValue(row, name); });
-  cells = cells.concat(row[3].map(function (r) { return r[0]; }));
-  return cells.some(function (cell) {
-    return String(cell == null ? '' : cell).toLowerCase().indexOf(text) >= 0;
-  });
 }
