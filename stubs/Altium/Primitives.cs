@@ -435,12 +435,18 @@ namespace PCB
         public IPCB_Primitive ReplicateWithChildren()
         {
             var copy = (IPCB_Group)Copy();
-            copy.Children = new List<IPCB_Primitive>();
             foreach (var child in Children)
             {
                 copy.AddPCBObject(child is IPCB_Group g ? g.ReplicateWithChildren() : child.Copy());
             }
 
+            return copy;
+        }
+
+        internal override IPCB_Primitive Copy()
+        {
+            var copy = (IPCB_Group)base.Copy();
+            copy.Children = new List<IPCB_Primitive>();
             return copy;
         }
 
@@ -555,6 +561,13 @@ namespace PCB
             Segments[index] = segment;
         }
 
+        internal override IPCB_Primitive Copy()
+        {
+            var copy = (IPCB_Polygon)base.Copy();
+            copy.Segments = Segments.Select(s => s == null ? null : (PolySegment)s.Clone()).ToList();
+            return copy;
+        }
+
         internal Paths64 Shape()
         {
             return new Paths64 { new Path64(Segments.Take(PointCount).Select(s => new Point64(s.Vx, s.Vy))) };
@@ -600,12 +613,6 @@ namespace PCB
         {
         }
 
-        internal override IPCB_Primitive Copy()
-        {
-            var copy = (IPCB_BoardOutline)base.Copy();
-            copy.Segments = Segments.Select(s => s == null ? null : (PolySegment)s.Clone()).ToList();
-            return copy;
-        }
     }
 
     public class IPCB_Contour
