@@ -8,6 +8,7 @@ using Xunit;
 
 namespace TeldeRen.Tests
 {
+    [Collection("Altium globals")]
     public class QrTests
     {
         private const int PickX = 5000000, PickY = 3000000;

@@ -8,6 +8,7 @@ using static EDP.Utils;
 
 namespace TeldeRen.Tests
 {
+    [Collection("Altium globals")]
     public class TrimTests
     {
         private readonly IPCB_Board board = new IPCB_Board { FileName = "/tmp/board.PcbDoc" };
