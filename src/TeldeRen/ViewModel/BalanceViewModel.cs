@@ -314,7 +314,7 @@ namespace TeldeRen.ViewModel
                 }
                 clipper.AddPaths(tempList, PolyType.ptClip, true);
                 clipper.Execute(ClipType.ctIntersection, poly, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
-                var paths = Clipper.PolyTreeToPaths(poly);
+                var paths = poly.Childs;
                 foreach (var pathSegment in paths)
                 {
                     var region =
@@ -327,7 +327,7 @@ namespace TeldeRen.ViewModel
                     pcbServerInterface.PCBContourUtilities();
                     var geometric = pcbServerInterface.PCBGeometricPolygonFactory();
                     var pcbContour = pcbServerInterface.PCBContourFactory();
-                    foreach (var point in pathSegment)
+                    foreach (var point in pathSegment.Contour)
                     {
                         pcbContour.AddPoint((int)point.X, (int)point.Y);
                     }   
@@ -341,6 +341,7 @@ namespace TeldeRen.ViewModel
                     if (Copbalcrop)
                     {
                         var area = pcbContour.GetState_Area();
+                        foreach (var hole in pathSegment.Childs) area -= Math.Abs(Clipper.Area(hole.Contour));
                         double maxArea = (double)fillsizeX*fillsizeY;
                         if(Filltype == "Rhombus") maxArea = maxArea/2;
                         if(Filltype == "Round") maxArea = circleArea;
@@ -350,6 +351,12 @@ namespace TeldeRen.ViewModel
                     if (valid)
                     {
                         geometric.AddContour(pcbContour);
+                        foreach (var hole in pathSegment.Childs)
+                        {
+                            var holeContour = pcbServerInterface.PCBContourFactory();
+                            foreach (var point in hole.Contour) holeContour.AddPoint((int)point.X, (int)point.Y);
+                            pcbServerInterface.PCBContourUtilities().ClipSetContour(TSetOperation.ePolygonSet_Difference, geometric, holeContour, geometric);
+                        }
                         region.SetGeometricPolygon(geometric);
                         region.GraphicallyInvalidate();
                         pcbBoard.AddPCBObject(region);
