@@ -8,6 +8,7 @@ using Xunit;
 
 namespace TeldeRen.Tests
 {
+    [Collection("Altium globals")]
     public class BalanceTests
     {
         private const int BalanceUnion = 234892359;
