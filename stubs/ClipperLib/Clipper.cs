@@ -35,7 +35,6 @@ namespace ClipperLib
     internal PolyNode m_Parent;
     internal List<IntPoint> m_polygon = new List<IntPoint>();
     internal List<PolyNode> m_Childs = new List<PolyNode>();
-    internal bool m_IsOpen;
 
     public List<IntPoint> Contour
     {
@@ -63,15 +62,11 @@ namespace ClipperLib
   public class Clipper
   {
     private readonly Paths64 m_Subject = new Paths64();
-    private readonly Paths64 m_OpenSubject = new Paths64();
     private readonly Paths64 m_Clip = new Paths64();
 
     public void AddPath(List<IntPoint> path, PolyType polyType, bool closed)
     {
-      if (!closed && polyType == PolyType.ptClip)
-        throw new ArgumentException("AddPath: Open paths must be subject.");
-      var target = polyType == PolyType.ptClip ? m_Clip : closed ? m_Subject : m_OpenSubject;
-      target.Add(ToPath64(path));
+      (polyType == PolyType.ptClip ? m_Clip : m_Subject).Add(ToPath64(path));
     }
 
     public void AddPaths(List<List<IntPoint>> paths, PolyType polyType, bool closed)
@@ -83,8 +78,6 @@ namespace ClipperLib
     public bool Execute(ClipType clipType, List<List<IntPoint>> solution,
       PolyFillType subjFillType, PolyFillType clipFillType)
     {
-      if (m_OpenSubject.Count > 0)
-        throw new InvalidOperationException("Error: PolyTree struct is needed for open path clipping.");
       FillRule fillRule;
       var result = new Paths64();
       var done = Prepare(subjFillType, clipFillType, out fillRule).Execute(ToClipType(clipType), fillRule, result);
@@ -99,9 +92,8 @@ namespace ClipperLib
     {
       FillRule fillRule;
       var tree = new PolyTree64();
-      var open = new Paths64();
-      var done = Prepare(subjFillType, clipFillType, out fillRule).Execute(ToClipType(clipType), fillRule, tree, open);
-      FillPolyTree(polytree, tree, open);
+      var done = Prepare(subjFillType, clipFillType, out fillRule).Execute(ToClipType(clipType), fillRule, tree);
+      FillPolyTree(polytree, tree);
       return done;
     }
 
@@ -110,7 +102,7 @@ namespace ClipperLib
       return Clipper2Lib.Clipper.Area(ToPath64(poly));
     }
 
-    // Closed contours only, each node before its children (as Clipper 6 does).
+    // Each node before its children (as Clipper 6 does).
     public static List<List<IntPoint>> PolyTreeToPaths(PolyTree polytree)
     {
       var result = new List<List<IntPoint>>();
@@ -120,7 +112,7 @@ namespace ClipperLib
 
     private static void AddNodeToPaths(PolyNode node, List<List<IntPoint>> paths)
     {
-      if (node.m_polygon.Count > 0 && !node.m_IsOpen)
+      if (node.m_polygon.Count > 0)
         paths.Add(node.m_polygon);
       foreach (var child in node.m_Childs)
         AddNodeToPaths(child, paths);
@@ -144,23 +136,15 @@ namespace ClipperLib
         clipper.AddSubject(Clipper2Lib.Clipper.Union(m_Subject, ToFillRule(subjFillType)));
         clipper.AddClip(Clipper2Lib.Clipper.Union(m_Clip, ToFillRule(clipFillType)));
       }
-      clipper.AddOpenSubject(m_OpenSubject);
       return clipper;
     }
 
     // Fills m_Childs (top-level contours) and m_AllPolys (every node, in the
-    // order visited, so m_AllPolys[0] is m_Childs[0]); open paths go last, at
-    // top level, as in Clipper 6.
-    internal static void FillPolyTree(PolyTree polytree, PolyPath64 source, Paths64 open)
+    // order visited, so m_AllPolys[0] is m_Childs[0]).
+    internal static void FillPolyTree(PolyTree polytree, PolyPath64 source)
     {
       polytree.Clear();
       AddChildren(polytree, polytree, source);
-      foreach (var path in open)
-      {
-        var node = new PolyNode { m_Parent = polytree, m_polygon = FromPath64(path), m_IsOpen = true };
-        polytree.m_Childs.Add(node);
-        polytree.m_AllPolys.Add(node);
-      }
     }
 
     private static void AddChildren(PolyTree polytree, PolyNode parent, PolyPath64 source)
@@ -264,7 +248,7 @@ namespace ClipperLib
       m_Offset.Execute(delta, tree);
       if (solution == null)
         solution = new PolyTree();
-      Clipper.FillPolyTree(solution, tree, new Paths64());
+      Clipper.FillPolyTree(solution, tree);
     }
 
     // Both libraries take the arc tolerance in coordinate units; this applies
