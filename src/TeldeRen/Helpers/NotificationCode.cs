@@ -236,72 +236,72 @@ namespace TeldeRen.Helpers
                 switch (argCode)
                 {
                     case DocumentDataInserted:
-                        msg = "Document Loading";
+                        msg = "Document Data Inserted";
                         break;
                     case DocumentDataDeleted:
-                        msg = "Document Opening";
+                        msg = "Document Data Deleted";
                         break;
                     case DocumentDataModified:
-                        msg = "Document Opening";
+                        msg = "Document Data Modified";
                         break;
                     case DocumentDataRefresh:
-                        msg = "Document Opening";
+                        msg = "Document Data Refresh";
                         break;
 
                     case ApplicationStartupComplete:
-                        msg = "Document Opening";
+                        msg = "Application Startup Complete";
                         break;
                     case ApplicationShutdownStarted:
-                        msg = "Document Opening";
+                        msg = "Application Shutdown Started";
                         break;
                     case LicenseDetailsChanged:
-                        msg = "Document Opening";
+                        msg = "License Details Changed";
                         break;
                     case PanelsChanged:
-                        msg = "Document Opening";
+                        msg = "Panels Changed";
                         break;
                     case LicenseDetailsChangedRefreshDisplay:
-                        msg = "Document Opening";
+                        msg = "License Details Changed Refresh Display";
                         break;
                     case AvailableUpdatesListRetrieved:
-                        msg = "Document Opening";
+                        msg = "Available Updates List Retrieved";
                         break;
 
                     case ApplicationDeactivated:
-                        msg = "Document Opening";
+                        msg = "Application Deactivated";
                         break;
                     case ImportedPreferences:
-                        msg = "Document Opening";
+                        msg = "Imported Preferences";
                         break;
 
                     case ObjectNavigated:
-                        msg = "Document Opening";
+                        msg = "Object Navigated";
                         break;
                     case GroupNavigated:
-                        msg = "Document Opening";
+                        msg = "Group Navigated";
                         break;
                     case NavigationHistory:
-                        msg = "Document Opening";
+                        msg = "Navigation History";
                         break;
 
                     case RefreshNavigationPanels:
-                        msg = "Document Opening";
+                        msg = "Refresh Navigation Panels";
                         break;
                     case ObjectCrossprobed:
-                        msg = "Document Opening";
+                        msg = "Object Crossprobed";
                         break;
                     case GroupCrossprobed:
-                        msg = "Document Opening";
+                        msg = "Group Crossprobed";
                         break;
                     case BeginRefreshNavigationPanels:
-                        msg = "Document Opening";
+                        msg = "Begin Refresh Navigation Panels";
                         break;
 
                     case FavoriteFoldersChanged:
-                        msg = "Document Opening";
+                        msg = "Favorite Folders Changed";
                         break;
                     case ScopeChanged:
-                        msg = "Document Opening";
+                        msg = "Scope Changed";
                         break;
                 }
 

@@ -135,10 +135,9 @@ namespace TeldeRen.ViewModel
                 DXP.GlobalVars.Client.StartServer("PCB");
                 pcbServerInterface = GlobalVars.PCBServer;
             }
-            pcbServerInterface.PreProcess();
-
             var board = GetCurrentBoard();
             if (board == null) return;
+            pcbServerInterface.PreProcess();
             board.DispatchMessage(null, null, BoardMessageId.CreatePolyShape, null);
             var regions = new List<IPCB_Region>();
             var layer = board.GetState_CurrentLayerV7();
@@ -278,6 +277,10 @@ namespace TeldeRen.ViewModel
             {
                 var clipperTemp = new Clipper();
                 clipperTemp.AddPaths(filllist, PolyType.ptSubject, true);
+                var clipTemp = new List<IntPoint>();
+                for (var j = 0; j < item.GetMainContour().GetState_Count(); j++)
+                    clipTemp.Add(new IntPoint(item.GetMainContour().GetState_PointX(j), item.GetMainContour().GetState_PointY(j)));
+                clipperTemp.AddPath(clipTemp, PolyType.ptClip, true);
                 var polyTemp = new PolyTree();
                 clipperTemp.Execute(ClipType.ctIntersection, polyTemp, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
                 var pathsTemp = Clipper.PolyTreeToPaths(polyTemp);

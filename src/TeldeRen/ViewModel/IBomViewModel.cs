@@ -1729,7 +1729,7 @@ namespace TeldeRen.ViewModel
 				}
 				if (endangle < 0)
 				{
-					endangle = 360 - endangle;
+					endangle = 360 + endangle;
 				}
 				var pos = new List<double> { GetCoord(pl.GetState_XLocation()), GetCoord(-pl.GetState_YLocation()) };
 				var padshape = pl.GetState_TopShape();
@@ -1855,7 +1855,7 @@ namespace TeldeRen.ViewModel
 					}
 					else
 					{
-						siz.Add(GetCoord(via.GetState_HoleSize()));
+						siz.Add(GetCoord(via.GetState_Size()));
 					}
 
 					if (via.GetState_Size() < via.GetState_HoleSize())
@@ -1864,7 +1864,7 @@ namespace TeldeRen.ViewModel
 					}
 					else
 					{
-						siz.Add(GetCoord(via.GetState_HoleSize()));
+						siz.Add(GetCoord(via.GetState_Size()));
 					}
 
 					InteractiveBom.Pad newpad = new InteractiveBom.Pad

@@ -47,6 +47,7 @@ namespace TeldeRen.ViewModel
                 unit = value;
                 RaisePropertyChanged(nameof(NeckWidth));
                 RaisePropertyChanged(nameof(TrimExpansion));
+                RaisePropertyChanged(nameof(MinHoleSize));
             }
         }
 

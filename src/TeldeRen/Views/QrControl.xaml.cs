@@ -130,7 +130,18 @@ namespace TeldeRen.Views
             {
                 qrWriter.Options.Hints.Add(EncodeHintType.CHARACTER_SET, "UTF-8");
             }
-            WriteableBitmap wbitmap = qrWriter.Write(text);
+            WriteableBitmap wbitmap;
+            try
+            {
+                wbitmap = qrWriter.Write(text);
+            }
+            catch (System.Exception ex) when (ex is WriterException || ex is System.ArgumentException)
+            {
+                // The text is too long for the chosen code type.
+                InsertBut.IsEnabled = false;
+                imageBarcodeEncoder.Visibility = Visibility.Collapsed;
+                return;
+            }
             imageBarcodeEncoder.Source = wbitmap;
             imageBarcodeEncoder.Visibility = Visibility.Visible;
         }
