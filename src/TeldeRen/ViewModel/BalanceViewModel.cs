@@ -277,9 +277,10 @@ namespace TeldeRen.ViewModel
             {
                 var clipperTemp = new Clipper();
                 clipperTemp.AddPaths(filllist, PolyType.ptSubject, true);
+                var contourTemp = item.GetMainContour();
                 var clipTemp = new List<IntPoint>();
-                for (var j = 0; j < item.GetMainContour().GetState_Count(); j++)
-                    clipTemp.Add(new IntPoint(item.GetMainContour().GetState_PointX(j), item.GetMainContour().GetState_PointY(j)));
+                for (var j = 0; j < contourTemp.GetState_Count(); j++)
+                    clipTemp.Add(new IntPoint(contourTemp.GetState_PointX(j), contourTemp.GetState_PointY(j)));
                 clipperTemp.AddPath(clipTemp, PolyType.ptClip, true);
                 var polyTemp = new PolyTree();
                 clipperTemp.Execute(ClipType.ctIntersection, polyTemp, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
