@@ -27,7 +27,7 @@ namespace CSharpPlugin
 
         protected override void InitializeCommands()
         {
-            ((CommandLauncher)CommandLauncher).RegisterCommand("Trim", CommandGartetraTrim, GetState_PCB);
+            ((CommandLauncher)CommandLauncher).RegisterCommand("Trim", CommandTrim, GetState_PCB);
             ((CommandLauncher)CommandLauncher).RegisterCommand("SelectPCBText", CommandSelectPCBText, GetState_PCB);
         }
 
@@ -80,7 +80,7 @@ namespace CSharpPlugin
             return null;
         }
         
-        private void CommandGartetraTrim(IServerDocumentView argContext, ref string argParameters)
+        private void CommandTrim(IServerDocumentView argContext, ref string argParameters)
         {
             _viewmodel.TrimViewModel.RunTrim(null);
         }
@@ -127,9 +127,9 @@ namespace CSharpPlugin
                 {
                     switch (code)
                     {
-                        case 3:
-                        case 15:
-                        case 0:
+                        case NotificationCode.DocumentNotificationCode.DocumentActivating:
+                        case NotificationCode.DocumentNotificationCode.DocumentProjectActivating:
+                        case NotificationCode.DocumentNotificationCode.DocumentLoading:
                             var panel = IClientHelper.GetGUIManager(DXP.GlobalVars.Client);
                             if (panel != null && panel.GetPanelIsOpen(TeldeRen.ToolsPanelView.PanelName) &&
                                 _viewmodel.Visible)
@@ -144,7 +144,7 @@ namespace CSharpPlugin
 
                 if (string.Equals(serverDocPCB.GetKind(), "PcbProject", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (code == 21)
+                    if (code == NotificationCode.DocumentNotificationCode.ProjectVariantChanged)
                     {
                         _viewmodel.UpdateTitle();
                     }
