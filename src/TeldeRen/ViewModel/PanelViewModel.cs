@@ -18,7 +18,7 @@ namespace TeldeRen.ViewModel
         public BalanceViewModel BalanceViewModel { get; set; }
         public IBomViewModel IBomViewModel { get; set; }
         public TrimViewModel TrimViewModel { get; set; }
-        public QrViewModel QtViewModel { get; set; }
+        public QrViewModel QrViewModel { get; set; }
         public PuncherViewModel PuncherViewModel { get; set; }
         private string unitstxt = "MMs";
         public PanelViewModel()
@@ -26,8 +26,8 @@ namespace TeldeRen.ViewModel
             BalanceViewModel = new BalanceViewModel(this);
             IBomViewModel = new IBomViewModel(this);
             TrimViewModel = new TrimViewModel(this);
-            QtViewModel = new QrViewModel(this);
-            QtViewModel.CodeType = "QR";
+            QrViewModel = new QrViewModel(this);
+            QrViewModel.CodeType = "QR";
             PuncherViewModel = new PuncherViewModel(this);
         }
 
@@ -41,14 +41,14 @@ namespace TeldeRen.ViewModel
             {
                 unitstxt = value;
 
-                TeldeRen.Helpers.Units.Unit unitss = Helpers.Units.Unit.mil;
+                TeldeRen.Helpers.Units.Unit unit = Helpers.Units.Unit.mil;
 
-                if (value == "MMs") unitss = Helpers.Units.Unit.mm;
+                if (value == "MMs") unit = Helpers.Units.Unit.mm;
 
-                TrimViewModel.Unit = unitss;
-                BalanceViewModel.Unit = unitss;
-                QtViewModel.Unit = unitss;
-                PuncherViewModel.Unit = unitss;
+                TrimViewModel.Unit = unit;
+                BalanceViewModel.Unit = unit;
+                QrViewModel.Unit = unit;
+                PuncherViewModel.Unit = unit;
             }
         }
 

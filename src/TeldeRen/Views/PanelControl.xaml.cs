@@ -20,7 +20,7 @@ namespace TeldeRen.Views
             DataContext = viewModel;
             Trim.DataContext = viewModel.TrimViewModel;
             Balance.DataContext = viewModel.BalanceViewModel;
-            Qr.DataContext = viewModel.QtViewModel;
+            Qr.DataContext = viewModel.QrViewModel;
             IBom.DataContext = viewModel.IBomViewModel;            
             var v = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             viewModel.IBomViewModel.UpdateTitle();
