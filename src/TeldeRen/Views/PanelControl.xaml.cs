@@ -15,7 +15,7 @@ namespace TeldeRen.Views
             this.viewModel = viewModel;
         }
 
-        private void UserControl1_OnLoaded(object sender, RoutedEventArgs e)
+        private void PanelControl_OnLoaded(object sender, RoutedEventArgs e)
         {
             DataContext = viewModel;
             Trim.DataContext = viewModel.TrimViewModel;
