@@ -10,7 +10,7 @@ namespace TeldeRen.ViewModel
 			TObjectSet objectSet = new TObjectSet(TObjectId.eTrackObject, TObjectId.eArcObject, TObjectId.eTextObject, TObjectId.eFillObject, TObjectId.eRegionObject);
 			foreach (var p in PcbHelper.GetBoardPrimitives(_pcbBoard, new TV6_LayerSet(layer), objectSet))
 			{
-				AddFabrication(p, account.Drawings.Silkscreen, null, null, layer == TV6_Layer.eTopOverlay);
+				AddFabrication(p, pcbdata.Drawings.Silkscreen, null, null, layer == TV6_Layer.eTopOverlay);
 			}
 		}
 
@@ -20,7 +20,7 @@ namespace TeldeRen.ViewModel
 			{
 				foreach (var p in PcbHelper.GetBoardPrimitives(_pcbBoard, new TV6_LayerSet((TV6_Layer)layer.V7Layer.ID), null))
 				{
-					AddFabrication(p, account.Drawings.Fabrication, null, null, true);
+					AddFabrication(p, pcbdata.Drawings.Fabrication, null, null, true);
 				}
 			}
 		}
@@ -34,7 +34,7 @@ namespace TeldeRen.ViewModel
 				{
 					continue;
 				}
-				AddFabrication(p, null, null, account.Zones, lay == TV6_Layer.eTopLayer);
+				AddFabrication(p, null, null, pcbdata.Zones, lay == TV6_Layer.eTopLayer);
 			}
 		}
 	}

@@ -41,7 +41,7 @@ namespace TeldeRen.ViewModel
 		private IOptionsWriter writer;
 		private IPCB_Board _pcbBoard;
 
-		private InteractiveBom.Data account;
+		private InteractiveBom.Data pcbdata;
 
 		#region Options Properties
 		private bool _showValue = true;
@@ -719,17 +719,17 @@ namespace TeldeRen.ViewModel
 				}
 				_pcbBoardOutline = IPCB_PrimitiveHelper.Replicate(_pcbBoard.GetState_BoardOutline()) as IPCB_BoardOutline;
 
-				account = new InteractiveBom.Data();
+				pcbdata = new InteractiveBom.Data();
 
 				ICoordRect rect = IPCB_PrimitiveHelper.BoundingRectangle(_pcbBoardOutline);
 				_brX1 = rect.GetX1();
 				_brY1 = rect.GetY1();
 				_brX2 = rect.GetX2();
 				_brY2 = rect.GetY2();
-				account.Metadata.Company = _company;
-				account.Metadata.Title = _title;
-				account.Metadata.Date = DateTime.Now.ToString();
-				account.Metadata.Revision = _revision;
+				pcbdata.Metadata.Company = _company;
+				pcbdata.Metadata.Title = _title;
+				pcbdata.Metadata.Date = DateTime.Now.ToString();
+				pcbdata.Metadata.Revision = _revision;
 
 				Log.Debug("Start generate PCBData");
 				DXP.Utils.PercentInit("Generate PcbData", 6);
@@ -782,7 +782,7 @@ namespace TeldeRen.ViewModel
 					using (var writer = new JsonTextWriterOptimized(sw))
 					{
 						writer.Formatting = Formatting.None;
-						serializer.Serialize(writer, account);
+						serializer.Serialize(writer, pcbdata);
 					}
 
 					outdata = LZStringCSharp.LZString.CompressToBase64(sw.ToString());
@@ -807,11 +807,11 @@ namespace TeldeRen.ViewModel
 		}
 		private void AddCharToJson(char ch)
 		{
-			if (account.FontData == null)
+			if (pcbdata.FontData == null)
 			{
-				account.FontData = new Dictionary<string, FontDatum>();
+				pcbdata.FontData = new Dictionary<string, FontDatum>();
 			}
-			if (account.FontData.ContainsKey(ch.ToString()))
+			if (pcbdata.FontData.ContainsKey(ch.ToString()))
 			{
 				return;
 			}
@@ -861,13 +861,13 @@ namespace TeldeRen.ViewModel
 			{
 				l.Add(path);
 			}
-			account.FontData.Add(ch.ToString(), new FontDatum { L = l, W = y });
+			pcbdata.FontData.Add(ch.ToString(), new FontDatum { L = l, W = y });
 		}
 		private void AddNets()
 		{
-			if (account.Nets == null)
+			if (pcbdata.Nets == null)
 			{
-				account.Nets = new List<string>();
+				pcbdata.Nets = new List<string>();
 			}
 			IPCB_BoardIterator iter =
 				_pcbBoard.BoardIterator_Create();
@@ -880,7 +880,7 @@ namespace TeldeRen.ViewModel
 			{
 				if (Prim.GetState_Net() == null)
 				{
-					account.Nets.Add("No Net");
+					pcbdata.Nets.Add("No Net");
 					break;
 				}
 				Prim = iter.NextPCBObject();
@@ -900,7 +900,7 @@ namespace TeldeRen.ViewModel
 				if (n != null)
 				{
 					string name = n.GetState_Name();
-					account.Nets.Add(name);
+					pcbdata.Nets.Add(name);
 				}
 				Prim = iter.NextPCBObject();
 			}
@@ -917,7 +917,7 @@ namespace TeldeRen.ViewModel
 				{
 					continue;
 				}
-				AddFabrication(p, null, account.Tracks, null, lay == TV6_Layer.eTopLayer);
+				AddFabrication(p, null, pcbdata.Tracks, null, lay == TV6_Layer.eTopLayer);
 			}
 		}
 		private void AddVias()
@@ -926,7 +926,7 @@ namespace TeldeRen.ViewModel
 			var v = PcbHelper.GetBoardPrimitives(_pcbBoard, null, objectSet);
 			foreach (var p in v)
 			{
-				AddFabrication(p, null, account.Tracks, null, true);
+				AddFabrication(p, null, pcbdata.Tracks, null, true);
 			}
 		}
 		private void AddTextZones(TV6_Layer lay)
@@ -940,7 +940,7 @@ namespace TeldeRen.ViewModel
 				{
 					continue;
 				}
-				AddFabrication(p, null, account.Tracks, account.Zones, lay == TV6_Layer.eTopLayer);
+				AddFabrication(p, null, pcbdata.Tracks, pcbdata.Zones, lay == TV6_Layer.eTopLayer);
 			}
 		}
 		private void AddFabrication(IPCB_Primitive pcbPrimitive, Fabrication fabrication, Tracks tracks, Zones zones, bool layerside, bool isvalue = false)
@@ -1345,7 +1345,7 @@ namespace TeldeRen.ViewModel
 		{
 			double minwidth = GetCoord(Math.Min(_brX2 - _brX1, _brY2 - _brY1)) / 150d;
 
-			account.EdgesBbox = new InteractiveBom.EdgesBbox
+			pcbdata.EdgesBbox = new InteractiveBom.EdgesBbox
 			{
 				Minx = GetCoord(_brX1),
 				Miny = -GetCoord(_brY1),
@@ -1359,7 +1359,7 @@ namespace TeldeRen.ViewModel
 				IPolySegment endsegment = _pcbBoardOutline.GetState_Segments(next);
 				if (startsegment.GetKind() == TPolySegmentType.ePolySegmentLine)
 				{
-					account.Edges.Add(new InteractiveBom.Edge
+					pcbdata.Edges.Add(new InteractiveBom.Edge
 					{
 						Start = new List<double> { GetCoord(startsegment.GetVx()), -GetCoord(startsegment.GetVy()) },
 						End = new List<double> { GetCoord(endsegment.GetVx()), -GetCoord(endsegment.GetVy()) },
@@ -1369,7 +1369,7 @@ namespace TeldeRen.ViewModel
 				}
 				else
 				{
-					account.Edges.Add(new InteractiveBom.Edge
+					pcbdata.Edges.Add(new InteractiveBom.Edge
 					{
 
 						Start = new List<double> { GetCoord(startsegment.GetCx()), -GetCoord(startsegment.GetCy()) },
@@ -1394,7 +1394,7 @@ namespace TeldeRen.ViewModel
 						IPCB_Contour contour = reg.GetMainContour();
 						for (var j = 0; j < contour.GetState_Count(); j++)
 						{
-							account.Edges.Add(new InteractiveBom.Edge
+							pcbdata.Edges.Add(new InteractiveBom.Edge
 							{
 								Start = new List<double> { GetCoord(contour.GetState_PointX(j)), -GetCoord(contour.GetState_PointY(j)) },
 								End = new List<double> { GetCoord(contour.GetState_PointX(j + 1)), -GetCoord(contour.GetState_PointY(j + 1)) },
@@ -1409,13 +1409,13 @@ namespace TeldeRen.ViewModel
 
 		private void AddComponentsOutline()
 		{
-			account.Footprints = new List<InteractiveBom.Footprint>();
+			pcbdata.Footprints = new List<InteractiveBom.Footprint>();
 
 			var dicttop = new Dictionary<string, List<Tuple<string, int>>>();
 			var dictbot = new Dictionary<string, List<Tuple<string, int>>>();
 			var dictboth = new Dictionary<string, List<Tuple<string, int>>>();
-			var dicttemp = new Dictionary<string, string>();
-			var dicttemp2 = new Dictionary<string, string>();
+			var dictvalue = new Dictionary<string, string>();
+			var dictfootprint = new Dictionary<string, string>();
 			var skipped = new List<long>();
 			var extraparams = new Dictionary<string, List<string>>();
 
@@ -1495,7 +1495,7 @@ namespace TeldeRen.ViewModel
 				rect.Relpos = new List<double> { -GetCoord((sW) / 2), -GetCoord((sH) / 2) };
 				rect.Angle = angle;
 				var draw = new List<object>();
-				account.Footprints.Add(new InteractiveBom.Footprint
+				pcbdata.Footprints.Add(new InteractiveBom.Footprint
 				{
 					Pads = pads,
 					Ref = Name,
@@ -1540,13 +1540,13 @@ namespace TeldeRen.ViewModel
 							dictboth.Add(parValue, new List<Tuple<string, int>>());
 							dictboth[parValue].Add(new Tuple<string, int>(Name, x));
 						}
-						if (dicttemp.ContainsKey(parValue))
+						if (dictvalue.ContainsKey(parValue))
 						{
-							dicttemp[parValue] = val;
+							dictvalue[parValue] = val;
 						}
 						else
 						{
-							dicttemp.Add(parValue, val);
+							dictvalue.Add(parValue, val);
 						}
 						if (extraparams.ContainsKey(parValue))
 						{
@@ -1556,13 +1556,13 @@ namespace TeldeRen.ViewModel
 						{
 							extraparams.Add(parValue, exparams);
 						}
-						if (dicttemp2.ContainsKey(parValue))
+						if (dictfootprint.ContainsKey(parValue))
 						{
-							dicttemp2[parValue] = footprintname;
+							dictfootprint[parValue] = footprintname;
 						}
 						else
 						{
-							dicttemp2.Add(parValue, footprintname);
+							dictfootprint.Add(parValue, footprintname);
 						}
 					}
 				}
@@ -1596,7 +1596,7 @@ namespace TeldeRen.ViewModel
 					{
 						var draw = new List<object>();
 
-						account.Footprints.Add(new InteractiveBom.Footprint
+						pcbdata.Footprints.Add(new InteractiveBom.Footprint
 						{
 							Pads = pads,
 							Ref = "",
@@ -1617,9 +1617,9 @@ namespace TeldeRen.ViewModel
 			foreach (var pair in dictbot)
 			{
 				string value = "";
-				dicttemp.TryGetValue(pair.Key, out value);
+				dictvalue.TryGetValue(pair.Key, out value);
 				string value2 = "";
-				dicttemp2.TryGetValue(pair.Key, out value2);
+				dictfootprint.TryGetValue(pair.Key, out value2);
 				List<string> par = null;
 				extraparams.TryGetValue(pair.Key, out par);
 
@@ -1630,9 +1630,9 @@ namespace TeldeRen.ViewModel
 			foreach (var pair in dicttop)
 			{
 				string value = "";
-				dicttemp.TryGetValue(pair.Key, out value);
+				dictvalue.TryGetValue(pair.Key, out value);
 				string value2 = "";
-				dicttemp2.TryGetValue(pair.Key, out value2);
+				dictfootprint.TryGetValue(pair.Key, out value2);
 				List<string> par = null;
 				extraparams.TryGetValue(pair.Key, out par);
 				List<Tuple<string, int>> des = pair.Value;
@@ -1642,9 +1642,9 @@ namespace TeldeRen.ViewModel
 			foreach (var pair in dictboth)
 			{
 				string value = "";
-				dicttemp.TryGetValue(pair.Key, out value);
+				dictvalue.TryGetValue(pair.Key, out value);
 				string value2 = "";
-				dicttemp2.TryGetValue(pair.Key, out value2);
+				dictfootprint.TryGetValue(pair.Key, out value2);
 				List<string> par = null;
 				extraparams.TryGetValue(pair.Key, out par);
 
@@ -1652,7 +1652,7 @@ namespace TeldeRen.ViewModel
 				des.Sort((first, second) => DesignatorsComparer.Compare(first.Item1, second.Item1));
 				AddBomLine(value, value2, par, des, InteractiveBom.BomSide.Both);
 			}
-			account.Bom.Skipped.AddRange(skipped);
+			pcbdata.Bom.Skipped.AddRange(skipped);
 		}
 
 		private bool checkObjAtVariant(IPCB_Component comp)
@@ -1919,15 +1919,15 @@ namespace TeldeRen.ViewModel
 
 			if (side == InteractiveBom.BomSide.F)
 			{
-				account.Bom.F.Add(inner);
+				pcbdata.Bom.F.Add(inner);
 			}
 			if (side == InteractiveBom.BomSide.B)
 			{
-				account.Bom.B.Add(inner);
+				pcbdata.Bom.B.Add(inner);
 			}
 			if (side == InteractiveBom.BomSide.Both)
 			{
-				account.Bom.Both.Add(inner);
+				pcbdata.Bom.Both.Add(inner);
 			}
 		}
 
