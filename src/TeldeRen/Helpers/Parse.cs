@@ -18,12 +18,7 @@ namespace TeldeRen.Helpers
             {
                 culture = new CultureInfo("de-DE");
             }
-            var numberStyles = NumberStyles.Number;
-            double tempOutput;
-            var isValid = Double.TryParse(input, numberStyles, culture, out tempOutput);
-            if (!isValid) return false;
-            output = tempOutput;
-            return true;
+            return Double.TryParse(input, NumberStyles.Number, culture, out output);
         }
     }
 }

@@ -12,14 +12,14 @@ namespace TeldeRen.Helpers
 
         public static decimal ToBoardUnit(this int value, Unit unit)
         {
-            return unit == Unit.mil ? Math.Round(value / (decimal) 10000, 3) : Math.Round(value * (decimal)0.0254 / 10000, 3);
+            return unit == Unit.mil ? Math.Round(value / 10000m, 3) : Math.Round(value * 0.0254m / 10000, 3);
         }
 
         public static int ToInternal(decimal value, Unit unit)
         {
             return unit == Unit.mil ?
-                (int)(value * (decimal)10000) :
-                (int)(value * (decimal)10000 / (decimal)0.0254);
+                (int)(value * 10000) :
+                (int)(value * 10000 / 0.0254m);
         }
 
         public static bool TryParseToInternal(string strValue, Unit unit, out int result)
