@@ -14,11 +14,3 @@ namespace Altium.Controls.Wpf
 
     public class PanelProperties : System.Windows.Controls.ContentControl { }
 }
-
-namespace Altium.Controls.Wpf.Themes
-{
-    public static class ThemeManager
-    {
-        public static string LayoutId { get; set; } = "Light";
-    }
-}

@@ -305,7 +305,7 @@ namespace PCB
     {
         public int XLocation, YLocation, Size, Width;
         public string Text = "";
-        public bool Enabled = true, Hidden, Designator, Comment, TrueType;
+        public bool Enabled = true, Hidden, Designator, TrueType;
 
         public IPCB_Text() : base(TObjectId.eTextObject)
         {
@@ -319,9 +319,6 @@ namespace PCB
         public bool GetState_Enabled() => Enabled;
         public bool IsHidden() => Hidden;
         public bool IsDesignator() => Designator;
-        public bool IsComment() => Comment;
-        public string GetState_ConvertedString() => Text;
-        public string GetDesignatorDisplayString() => Text;
 
         // The text's box: each character a square of the text height, from the location up and to the right.
         internal override Paths64 Outline(int expansion, TV6_Layer layer) => Box(XLocation, YLocation, XLocation + (long)Size * Text.Length, YLocation + Size, expansion);
@@ -474,7 +471,7 @@ namespace PCB
         public int XLocation, YLocation;
         public double Rotation;
         public string Pattern, FootprintDescription, SourceDesignItemID, SourceDescription;
-        public IPCB_Text Name = new IPCB_Text { Designator = true }, Comment = new IPCB_Text { Comment = true };
+        public IPCB_Text Name = new IPCB_Text { Designator = true }, Comment = new IPCB_Text();
         public TComponentKind ComponentKind;
         public bool PrimitiveLock, LockStrings, Moveable, NameOn = true;
         public readonly List<IPCB_Parameter> Parameters = new List<IPCB_Parameter>();
@@ -488,7 +485,6 @@ namespace PCB
         public string GetState_Pattern() => Pattern;
         public void SetState_Pattern(string value) => Pattern = value;
         public void SetState_FootprintDescription(string value) => FootprintDescription = value;
-        public string GetState_DescriptorString() => $"Component {Name.Text} ({Pattern}) {FootprintDescription}";
         public string GetState_SourceCompDesignItemID() => SourceDesignItemID;
         public string GetState_SourceDescription() => SourceDescription;
         public int GetState_XLocation() => XLocation;

@@ -990,11 +990,6 @@ namespace TeldeRen.ViewModel
 				double t = GetCoord(prim.GetState_Width());
 				string pstring2 = prim.GetState_Text();
 				bool desgn = txt.IsDesignator();
-				bool comm = txt.IsComment();
-
-				var l = prim.GetState_Layer();
-				string desig = prim.GetState_ConvertedString();
-				string realdesig = prim.GetDesignatorDisplayString();
 				if (sc > 0)
 				{
 					for (var i = 0; i < sc; i++)
@@ -1675,7 +1670,6 @@ namespace TeldeRen.ViewModel
 				if (projvar != null)
 				{
 					string name = comp.GetState_Name().GetState_Text();
-					string projvardescr = projvar.DM_Description();
 					if (IProjectVariantHelper.DM_FindComponentVariationByDesignator(projvar, name) != null)
 					{
 						return false;

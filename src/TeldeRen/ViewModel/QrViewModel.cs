@@ -231,8 +231,6 @@ namespace TeldeRen.ViewModel
 
             oPcb_Component.SetState_Pattern(name);
             oPcb_Component.SetState_FootprintDescription(desc);
-            String tmp = oPcb_Component.GetState_DescriptorString();
-
             oPcb_Component.SetState_XLocation(-1);
             oPcb_Component.SetState_YLocation(-1);
 

@@ -25,10 +25,6 @@ namespace TeldeRen.Views
         public QrControl()
         {
             InitializeComponent();
-            if (Altium.Controls.Wpf.Themes.ThemeManager.LayoutId =="Dark" )
-            {
-                Brush theme = new SolidColorBrush(Colors.White);
-            }
         }
         private void Insert_OnClick(object sender, RoutedEventArgs e)
         {
