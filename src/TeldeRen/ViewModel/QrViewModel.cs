@@ -104,7 +104,7 @@ namespace TeldeRen.ViewModel
             if (_pcbBoard == null) return;
 
             List<List<IntPoint>> inter = new List<List<IntPoint>>();
-            PolyTree intersectionResult = new PolyTree();
+            PolyTree unionResult = new PolyTree();
             List<List<IntPoint>> itemstounion = new List<List<IntPoint>>();
 
             bool inverse = Layer != "TopOverlay";
@@ -140,10 +140,10 @@ namespace TeldeRen.ViewModel
             union.AddPaths(inter, PolyType.ptSubject, true);
             union.AddPaths(itemstounion, PolyType.ptClip, true);
 
-            union.Execute(ClipType.ctUnion, intersectionResult, PolyFillType.pftNonZero, PolyFillType.pftNonZero);
+            union.Execute(ClipType.ctUnion, unionResult, PolyFillType.pftNonZero, PolyFillType.pftNonZero);
 
             List<PCB.IPCB_Primitive> regions = new List<PCB.IPCB_Primitive>();
-            foreach (PolyNode node in intersectionResult.Childs)
+            foreach (PolyNode node in unionResult.Childs)
             {
                 ProcessChild(node, comp, ref regions);
             }
